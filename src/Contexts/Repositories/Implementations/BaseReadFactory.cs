@@ -1,0 +1,50 @@
+using Microsoft.EntityFrameworkCore;
+using Cyvatra.Libraries.CSharp.Server.Contexts.Repositories.Interfaces;
+using System;
+using System.Collections.Generic;
+
+namespace Cyvatra.Libraries.CSharp.Server.Contexts.Repositories.Implementations
+{
+    public partial class BaseReadFactory<TContext> : IReadFactory where TContext : DbContext
+    {
+        private readonly IServiceProvider provider;
+        private readonly Dictionary<Type, Type> typesСompliance;
+        private readonly IReadFactory self;
+
+        public BaseReadFactory(IServiceProvider provider)
+        {
+            this.provider = provider;
+
+            typesСompliance = new Dictionary<Type, Type>();
+            // Runs once in the constructor, so registrations cannot change afterwards.
+            FiilSpecificRepositories(typesСompliance);
+            
+            // Kept as the interface so explicit implementations can call each other, as Get
+            // without a context does.
+            self = this;
+        }
+
+        protected void FiilSpecificRepositories(Dictionary<Type, Type> typesСompliance)
+        {
+        }
+
+        DbContext IReadFactory.Context => DefaultContext;
+
+        IReadRepository<TEntity> IReadFactory.Get<TEntity>()
+        {
+            return self.Get<TEntity>(DefaultContext);
+        }
+
+        IReadRepository<TEntity> IReadFactory.Get<TEntity>(DbContext context)
+        {
+            var t = typeof(TEntity);
+
+            // A registered type is resolved from the container and cast to ICrudRepository; if the
+            // service is missing or of another type, null is returned rather than falling back.
+            if (typesСompliance.ContainsKey(t))
+                return provider.GetService(typesСompliance[t]) as ICrudRepository<TEntity>;
+            else
+                return new ReadRepository<TEntity>(context);
+        }
+    }
+}

@@ -1,4 +1,3 @@
-using Cyvatra.Libraries.CSharp.Server.FilterExpressionBuilder.Properties.Types;
 using System;
 using System.Collections.Generic;
 using System.Transactions;

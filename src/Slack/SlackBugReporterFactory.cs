@@ -1,3 +1,4 @@
+using Cyvatra.Libraries.CSharp.Abstractions.Reports;
 using Cyvatra.Libraries.CSharp.Server.Reporters.Abstractions;
 using Cyvatra.Libraries.CSharp.Server.Reporters.Slack;
 

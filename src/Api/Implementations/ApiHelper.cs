@@ -37,7 +37,7 @@ namespace Cyvatra.Libraries.CSharp.Server.Api.Implementations
         async Task IApiHelper.CheckAsync<T>( long id )
         {
             var repository = GetRepository<T>();
-            var isExist = await repository.IsExistAsync( id );
+            var isExist = await repository.ExistAsync( id );
             if ( !isExist )
             {
                 throw ApiResponsesDynamicFactory.Instance.NotFound<T>( id );

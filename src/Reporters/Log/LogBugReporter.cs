@@ -40,7 +40,7 @@ internal class LogBugReporter<TType> : IBugReporter<TType>, IBugReporterChannel<
 /// <summary>
 /// Non-generic variant takes its category from the tag string instead of a type parameter.
 /// </summary>
-internal class LogBugReporter : IBugReporter, IBugReportChannel
+internal class LogBugReporter : IBugReporter, IExceptionReportChannel
 {
     private readonly ILoggerFactory _loggerFactory;
     private readonly IBugReporter self;

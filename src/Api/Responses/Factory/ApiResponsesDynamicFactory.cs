@@ -16,8 +16,8 @@ namespace Cyvatra.Libraries.CSharp.Server.Api.Responses.Factory
         /// </summary>
         public static ApiResponsesDynamicFactory Instance => new ApiResponsesDynamicFactory();
 
-        public ApiResponse OK() => ResponsesFactory.OK();
-        public ApiResponse OK<TData>( TData data ) => ResponsesFactory.OK( data );
+        public ApiResponse OK() => new ApiResponse( HttpStatusCode.OK );
+        public ApiResponse OK<TData>( TData data ) => new ApiResponse<TData>( data );
 
 
 
@@ -26,7 +26,7 @@ namespace Cyvatra.Libraries.CSharp.Server.Api.Responses.Factory
         /// The type's tag is inserted into the message, e.g. "You haven't access to this {tag}."
         /// </summary>
         public ApiResponse AccessDenied( Type type ) => AccessDenied( $"You haven't access to this { type.GetTag() }." );
-        public ApiResponse AccessDenied( string reason ) => ResponsesFactory.Forbidden( reason );
+        public ApiResponse AccessDenied( string reason ) => new ApiResponse( HttpStatusCode.Forbidden, string.Empty, reason );
 
 
         public ApiResponse BadUpdate<TType>( PartialUpdateContainer[] containers ) => BadUpdate( containers, typeof( TType ) );
@@ -57,7 +57,7 @@ namespace Cyvatra.Libraries.CSharp.Server.Api.Responses.Factory
         }
 
 
-        public ApiResponse BadRequest( string reason ) => ResponsesFactory.BadRequest( reason );
+        public ApiResponse BadRequest( string reason ) => new ApiResponse( HttpStatusCode.BadRequest, string.Empty, reason );
 
 
         public ApiResponse NotFound<TType>( object id ) => NotFound( id, typeof( TType ) );
@@ -69,21 +69,21 @@ namespace Cyvatra.Libraries.CSharp.Server.Api.Responses.Factory
                                      Type type ) =>
             NotFound( $"{ type.GetTag() } with same ID (#{ id }) not found." );
 
-        public ApiResponse NotFound( string reason ) => ResponsesFactory.NotFound( reason );
+        public ApiResponse NotFound( string reason ) => new ApiResponse( HttpStatusCode.NotFound, string.Empty, reason );
 
 
-        public ApiResponse NotAuthorizeAccess( string reason ) => ResponsesFactory.Unauthorized( reason );
+        public ApiResponse NotAuthorizeAccess( string reason ) => new ApiResponse( HttpStatusCode.Unauthorized, string.Empty, reason );
 
 
         public ApiResponse InternalServerException( string reason )
 
-            => ResponsesFactory.InternalServerException( reason );
+            => new ApiResponse( HttpStatusCode.InternalServerError, string.Empty, reason );
 
         public ApiResponse Response( HttpStatusCode code,
 
                                      string exception,
 
                                      string reason )
-            => ResponsesFactory.Response( code, exception, reason );
+            => new ApiResponse( code, exception, reason );
     }
 }

@@ -8,6 +8,9 @@ using Cyvatra.Libraries.CSharp.Server.Api.Responses.Models.Http;
 using Cyvatra.Libraries.CSharp.Server.Api.Responses.Tools;
 using Cyvatra.Libraries.CSharp.Server.Api.Responses.Models.Logic;
 using Microsoft.AspNetCore.Http;
+using LogicError = Cyvatra.Libraries.CSharp.Server.Errors.LogicError;
+using LogicErrorsSet = Cyvatra.Libraries.CSharp.Server.Errors.LogicErrorsSet;
+using LogicErrorContainer = Cyvatra.Libraries.CSharp.Server.Errors.Old.LogicErrorContainer;
 
 namespace Cyvatra.Libraries.CSharp.Server.Api.Responses.Factory
 {

@@ -7,6 +7,9 @@ using Cyvatra.Libraries.CSharp.Server.Api.Responses.Models.Success;
 using Cyvatra.Libraries.CSharp.Server.Errors;
 using Cyvatra.Libraries.CSharp.Server.Errors.Old;
 using Microsoft.AspNetCore.Http;
+using LogicError = Cyvatra.Libraries.CSharp.Server.Errors.LogicError;
+using LogicErrorsSet = Cyvatra.Libraries.CSharp.Server.Errors.LogicErrorsSet;
+using LogicErrorContainer = Cyvatra.Libraries.CSharp.Server.Errors.Old.LogicErrorContainer;
 using Microsoft.AspNetCore.Mvc;
 
 namespace Cyvatra.Libraries.CSharp.Server.Api.Responses.Factory

@@ -18,6 +18,8 @@ namespace Cyvatra.Libraries.CSharp.Server.Contexts.Repositories.Implementations
         private readonly Dictionary<Type, Type> typesСompliance;
         private readonly ICrudFactory self;
 
+        private TContext DefaultContext => provider.GetRequiredService<TContext>();
+
         public BaseCrudFactory(IServiceProvider provider)
         {
             this.provider = provider;

@@ -2,6 +2,7 @@ using Microsoft.EntityFrameworkCore;
 using Cyvatra.Libraries.CSharp.Server.Contexts.Repositories.Interfaces;
 using System;
 using System.Collections.Generic;
+using Microsoft.Extensions.DependencyInjection;
 
 namespace Cyvatra.Libraries.CSharp.Server.Contexts.Repositories.Implementations
 {
@@ -10,6 +11,8 @@ namespace Cyvatra.Libraries.CSharp.Server.Contexts.Repositories.Implementations
         private readonly IServiceProvider provider;
         private readonly Dictionary<Type, Type> typesСompliance;
         private readonly IReadFactory self;
+
+        private TContext DefaultContext => provider.GetRequiredService<TContext>();
 
         public BaseReadFactory(IServiceProvider provider)
         {

@@ -63,6 +63,10 @@ public class CrudRepository<TData> : ICrudRepository<TData> where TData : class,
         return entities.Select(e => e is null ? UpdateResult.NotUpdated<TData>(e) : UpdateResult.Updated(e));
     }
     protected virtual IQueryable<TData> PrepareQuery(IQueryable<TData> query) => query;
+    /// <summary>
+    /// Related data is loaded as the repository defines it; by default nothing more is loaded.
+    /// </summary>
+    protected virtual IQueryable<TData> DefaultIncludes(IQueryable<TData> query) => query;
     Selector<TData> IReadRepository<TData>.Selector() => new(self.Query());
     /// <summary>
     /// Query and the methods built on it go through PrepareQuery. Find(long), Count, Any and All
@@ -86,6 +90,8 @@ public class CrudRepository<TData> : ICrudRepository<TData> where TData : class,
         => self.ToHashMapAsync(keySelector).Result;
     async Task<TData?> IReadRepository<TData>.FindAsync(long id) => await Set.SingleOrDefaultAsync(e => e!.Id == id);
     async Task<TData?> IReadRepository<TData>.FindAsync(Expression<Func<TData, bool>> predicate) => await self.Query().SingleOrDefaultAsync(predicate);
+    async Task<TData?> IReadRepository<TData>.FindAsync(long id, Includes<TData> includes)
+        => await includes.Apply(self.Query(), DefaultIncludes).SingleOrDefaultAsync(e => e!.Id == id);
     async Task<bool> IReadRepository<TData>.ExistAsync(long id) => await self.AnyAsync(e => e!.Id == id);
     async Task<long> IReadRepository<TData>.CountAsync() => await Set.LongCountAsync();
     async Task<long> IReadRepository<TData>.CountAsync(Expression<Func<TData, bool>> predicate) => await Set.LongCountAsync(predicate);
@@ -109,6 +115,8 @@ public class CrudRepository<TData> : ICrudRepository<TData> where TData : class,
         => self.UpdateAsync(id, patch).Result;
     UpdateResult<TData>? IUpdateRepository<TData>.Update(long id, Func<TData, UpdateResult<TData>> patch)
         => self.UpdateAsync(id, patch).Result;
+    UpdateResult<TData>? IUpdateRepository<TData>.Update(long id, Includes<TData> includes, Action<TData> patch)
+        => self.UpdateAsync(id, includes, patch).Result;
     UpdateResult<TData>? IUpdateRepository<TData>.Update(long id, IEnumerable<IUpdateContainer> updates)
         => self.UpdateAsync(id, updates).Result;
     UpdateResult<TData>? IUpdateRepository<TData>.Update(long id, IEnumerable<IUpdateContainer> updates, PropertyBindings<TData> bindings)
@@ -130,6 +138,13 @@ public class CrudRepository<TData> : ICrudRepository<TData> where TData : class,
         // returned.
         var result = await self.UpdateAsync(e => e.Id == id, patch);
         return result.FirstOrDefault();
+    }
+    async Task<UpdateResult<TData>?> IUpdateRepository<TData>.UpdateAsync(long id, Includes<TData> includes, Action<TData> patch)
+    {
+        // The row is loaded tracked with its related data first; the update below then finds the
+        // same tracked instance, so patch sees the included data.
+        await includes.Apply(self.Query(), DefaultIncludes).Where(e => e.Id == id).AsTracking().LoadAsync();
+        return await self.UpdateAsync(id, patch);
     }
     Task<UpdateResult<TData>?> IUpdateRepository<TData>.UpdateAsync(long id, IEnumerable<IUpdateContainer> updates)
         => self.UpdateAsync(id, updates.UpdateFunc<TData>());

@@ -1,5 +1,4 @@
 using Microsoft.EntityFrameworkCore;
-using Cyvatra.Libraries.CSharp.Updates.Abstractions;
 
 namespace Cyvatra.Libraries.CSharp.Server.Contexts.Repositories.Implementations
 {

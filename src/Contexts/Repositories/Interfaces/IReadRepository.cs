@@ -65,6 +65,8 @@ namespace Cyvatra.Libraries.CSharp.Server.Contexts.Repositories.Interfaces
 
         public Task<T> FindAsync(Expression<Func<T, bool>> predicate);
 
+        public Task<T> FindAsync(long id, Includes<T> includes);
+
         public Task<bool> ExistAsync(long id);
         
         public Task<long> CountAsync();

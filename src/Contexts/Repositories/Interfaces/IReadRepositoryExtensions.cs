@@ -18,8 +18,8 @@ namespace Cyvatra.Libraries.CSharp.Server.Contexts.Repositories.Interfaces
         public static bool IsNotExist<T>(this IReadRepository<T> repository, long id)
             where T : class, IDataType<long>
         {
-            // Delegates to IsExist, so both answers cost the same single existence check.
-            bool exist = repository.IsExist(id);
+            // Delegates to Exist, so both answers cost the same single existence check.
+            bool exist = repository.Exist(id);
             return !exist;
         }
 
@@ -34,7 +34,7 @@ namespace Cyvatra.Libraries.CSharp.Server.Contexts.Repositories.Interfaces
             where T : class, IDataType<long>
         {
             // Awaited so the negation applies to the result, not the task.
-            bool exist = await repository.IsExistAsync(id);
+            bool exist = await repository.ExistAsync(id);
             return !exist;
         }
     }

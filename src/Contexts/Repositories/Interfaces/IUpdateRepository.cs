@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
 using Cyvatra.Libraries.CSharp.Abstractions.Db;
+using Cyvatra.Libraries.CSharp.Server.Contexts.Tools;
 using Cyvatra.Libraries.CSharp.Updates.Adapters.Results;
 using Cyvatra.Libraries.CSharp.Updates.Partial.Abstractions;
 using Cyvatra.Libraries.CSharp.Updates.Partial.Bindings;
@@ -15,7 +16,7 @@ namespace Cyvatra.Libraries.CSharp.Server.Contexts.Repositories.Interfaces
     /// forward the entity's Id, so the stored row is patched, not the passed instance.
     /// </summary>
     public interface IUpdateRepository<T>: IRawRepository
-        where T: IDataType<long>
+        where T: class, IDataType<long>
     {
         #region Synchronous
 
@@ -53,6 +54,8 @@ namespace Cyvatra.Libraries.CSharp.Server.Contexts.Repositories.Interfaces
         public UpdateResult<T> Update(long id, Action<T> patch);
 
         public UpdateResult<T> Update(long id, Func<T, UpdateResult<T>> patch);
+
+        public UpdateResult<T> Update(long id, Includes<T> includes, Action<T> patch);
 
         public UpdateResult<T> Update(long id, IEnumerable<IUpdateContainer> updates);
 
@@ -121,6 +124,8 @@ namespace Cyvatra.Libraries.CSharp.Server.Contexts.Repositories.Interfaces
         public Task<UpdateResult<T>> UpdateAsync(long id, Action<T> patch);
 
         public Task<UpdateResult<T>> UpdateAsync(long id, Func<T, UpdateResult<T>> patch);
+
+        public Task<UpdateResult<T>> UpdateAsync(long id, Includes<T> includes, Action<T> patch);
 
         public Task<UpdateResult<T>> UpdateAsync(long id, IEnumerable<IUpdateContainer> updates);
 

@@ -26,7 +26,7 @@ public static class ConsoleBugReporter_Extensions
         // being the standalone reporter.
         if (flags.HasFlag(ReporterTypeFlags.Channel))
         {
-            services.AddTransient<IBugReportChannel, ConsoleBugReporter>();
+            services.AddTransient<IExceptionReportChannel, ConsoleBugReporter>();
             services.AddTransient(typeof(IBugReporterChannel<>), typeof(ConsoleBugReporter<>));
         }
 

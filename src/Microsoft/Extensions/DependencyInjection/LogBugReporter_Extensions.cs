@@ -26,7 +26,7 @@ public static class LogBugReporter_Extensions
         // calling this twice logs twice.
         if (flags.HasFlag(ReporterTypeFlags.Channel))
         {
-            services.AddTransient<IBugReportChannel, LogBugReporter>();
+            services.AddTransient<IExceptionReportChannel, LogBugReporter>();
             services.AddTransient(typeof(IBugReporterChannel<>), typeof(LogBugReporter<>));
         }
 

@@ -26,7 +26,7 @@ public static class SentryBugReporter_Extensions
         // Channel mode lets Sentry run alongside console and log output inside a composite.
         if (flags.HasFlag(ReporterTypeFlags.Channel))
         {
-            services.AddTransient<IBugReportChannel, SentryBugReporter>();
+            services.AddTransient<IExceptionReportChannel, SentryBugReporter>();
             services.AddTransient(typeof(IBugReporterChannel<>), typeof(SentryBugReporter<>));
         }
 

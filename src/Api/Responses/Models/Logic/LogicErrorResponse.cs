@@ -26,7 +26,7 @@ namespace Cyvatra.Libraries.CSharp.Server.Api.Responses.Models.Logic
             CodeAsString = codeAsString;
             Message = message;
             Data = data;
-            var error = new LogicError(code, codeAsString, message, data);
+            var error = new Errors.LogicError(code, codeAsString, message, data);
             Errors = new[] { error };
         }
 
@@ -64,7 +64,7 @@ namespace Cyvatra.Libraries.CSharp.Server.Api.Responses.Models.Logic
         /// Логические ошибки.
         /// </summary>
         [JsonProperty("errors")]
-        public IEnumerable<LogicError> Errors { get; set; }
+        public IEnumerable<Errors.LogicError> Errors { get; set; }
 
         /// <summary>
         /// Конвертировать в строку.

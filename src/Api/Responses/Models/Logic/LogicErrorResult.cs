@@ -16,17 +16,17 @@ namespace Cyvatra.Libraries.CSharp.Server.Api.Responses.Models.Logic
     /// </summary>
     public class LogicErrorResult : ActionResult
     {
-        private readonly LogicError _error;
-        private readonly List<LogicError> _errors;
+        private readonly Errors.LogicError _error;
+        private readonly List<Errors.LogicError> _errors;
 
         /// <summary>
         /// The defaults give code -1 with no text, matching LogicErrorResponse.
         /// </summary>
-        public LogicErrorResult(int code = -1, string codeAsString = null, string message = null, object data = null) : this(new LogicError(code, codeAsString, message, data))
+        public LogicErrorResult(int code = -1, string codeAsString = null, string message = null, object data = null) : this(new Errors.LogicError(code, codeAsString, message, data))
         {
         }
 
-        public LogicErrorResult(LogicError error)
+        public LogicErrorResult(Errors.LogicError error)
         {
             if (null == error)
             {
@@ -35,26 +35,26 @@ namespace Cyvatra.Libraries.CSharp.Server.Api.Responses.Models.Logic
 
             _error = error;
 
-            _errors = new List<LogicError> { error };
+            _errors = new List<Errors.LogicError> { error };
         }
 
         /// <summary>
         /// The first element becomes the top error. A null or empty sequence makes the chained
         /// constructor throw ArgumentNullException. The remaining null entries are skipped.
         /// </summary>
-        public LogicErrorResult(IEnumerable<LogicError> errors) : this(errors?.FirstOrDefault())
+        public LogicErrorResult(IEnumerable<Errors.LogicError> errors) : this(errors?.FirstOrDefault())
         {
             // Skip(1) keeps the first error out of the list a second time, since the chained
             // constructor already added it.
             Add(errors.Skip(1));
         }
 
-        private void Add(LogicError error)
+        private void Add(Errors.LogicError error)
         {
             Add(new[] { error });
         }
 
-        private void Add(IEnumerable<LogicError> errors)
+        private void Add(IEnumerable<Errors.LogicError> errors)
         {
             if (null == errors)
             {

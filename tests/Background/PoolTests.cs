@@ -1,0 +1,146 @@
+using Cyvatra.Libraries.CSharp.Server.Async.Pool;
+using Cyvatra.Libraries.CSharp.Server.Async.Pool.Abstractions;
+using Cyvatra.Libraries.CSharp.Server.Async.Pool.Models;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+using OlderTaskPool = Cyvatra.Libraries.CSharp.Server.Async.TaskPool<int>;
+
+namespace Cyvatra.Libraries.CSharp.Server.Tests.Background;
+
+/// <summary>
+/// Counts how many items are in work at once, and the most ever seen.
+/// </summary>
+public class Gauge
+{
+    private int running;
+    private int most;
+    public readonly System.Collections.Concurrent.ConcurrentBag<int> Done = new();
+
+    public int Most => most;
+
+    public async Task RunAsync(int value)
+    {
+        var now = Interlocked.Increment(ref running);
+        InterlockedMax(now);
+        await Task.Delay(5);
+        Done.Add(value);
+        Interlocked.Decrement(ref running);
+    }
+
+    private void InterlockedMax(int value)
+    {
+        int seen;
+        while (value > (seen = most) && Interlocked.CompareExchange(ref most, value, seen) != seen)
+        {
+        }
+    }
+}
+
+public class GaugeHandler : ITaskPoolHandler<int>
+{
+    private readonly Gauge gauge;
+
+    public GaugeHandler(Gauge gauge)
+    {
+        this.gauge = gauge;
+    }
+
+    public Task ProcessAsync(int value, CancellationToken cancellationToken) => gauge.RunAsync(value);
+}
+
+/// <summary>
+/// Job 16: Async.Pool.TaskPool, and job 17: the older Async.TaskPool.
+/// </summary>
+public class PoolTests
+{
+    private static readonly int[] Values = Enumerable.Range(1, 20).ToArray();
+
+    [Fact]
+    public async Task PoolProcessesEveryItemWithinTheWorkerLimit()
+    {
+        var gauge = new Gauge();
+
+        var result = await TaskPool.RunAsync(Values, 3, gauge.RunAsync);
+
+        Assert.True(result.IsSuccessful);
+        Assert.Equal(20, result.SucceedCount);
+        Assert.Equal(Values, gauge.Done.OrderBy(v => v));
+        Assert.InRange(gauge.Most, 1, 3);
+    }
+
+    [Fact]
+    public async Task PoolProcessesChunksAndDependencyInjectedHandlers()
+    {
+        var chunks = new System.Collections.Concurrent.ConcurrentBag<int[]>();
+        var gauge = new Gauge();
+        using var provider = new ServiceCollection().AddSingleton(gauge).AddScoped<GaugeHandler>().BuildServiceProvider();
+
+        var chunked = await TaskPool.RunWithChunkAsync(Values, 6, 2, chunk => { chunks.Add(chunk.ToArray()); return Task.CompletedTask; });
+        var handled = await TaskPool.Process(Values)
+            .WithHandler<GaugeHandler>(provider.GetRequiredService<IServiceScopeFactory>())
+            .RunAsync(new TaskPoolOptions(4));
+
+        Assert.Equal(4, chunked.TotalCount);
+        Assert.Equal(new[] { 2, 6, 6, 6 }, chunks.Select(c => c.Length).OrderBy(n => n));
+        Assert.Equal(Values, chunks.SelectMany(c => c).OrderBy(v => v));
+        Assert.Equal(20, handled.SucceedCount);
+        Assert.Equal(Values, gauge.Done.OrderBy(v => v));
+        Assert.InRange(gauge.Most, 1, 4);
+    }
+
+    [Fact]
+    public async Task FailureOnErrorStopsThePoolAndSurfacesTheHandlersException()
+    {
+        var processed = 0;
+
+        var error = await Assert.ThrowsAsync<InvalidOperationException>(() => TaskPool.RunAsync(Values, 1, async v =>
+        {
+            await Task.Yield();
+            Interlocked.Increment(ref processed);
+            if (v == 3) throw new InvalidOperationException("item 3");
+        }));
+
+        Assert.Equal("item 3", error.Message);
+        Assert.Equal(3, processed);
+    }
+
+    [Fact]
+    public async Task ContinueOnErrorCountsTheFailures()
+    {
+        var options = new TaskPoolOptions(2, TaskPoolFailPolicy.ContinueOnError, CancellationToken.None);
+
+        var result = await TaskPool.RunAsync(Values, options, v => v % 5 == 0 ? throw new InvalidOperationException() : Task.CompletedTask);
+
+        Assert.True(result.HasFailed);
+        Assert.Equal((20, 16, 4), (result.TotalCount, result.SucceedCount, result.FailedCount));
+    }
+
+    [Fact]
+    public async Task CancelledTokenProcessesNothing()
+    {
+        var processed = 0;
+
+        var result = await TaskPool.RunAsync(Values, 2, new CancellationToken(true), _ => { Interlocked.Increment(ref processed); return Task.CompletedTask; });
+
+        Assert.Equal(0, processed);
+        Assert.Equal(0, result.SucceedCount);
+        Assert.False(result.IsSuccessful);
+    }
+
+    [Fact]
+    public async Task NegativeWorkerCountIsRefused()
+    {
+        await Assert.ThrowsAsync<ArgumentException>(() => TaskPool.RunAsync(Values, -1, _ => Task.CompletedTask));
+    }
+
+    [Fact]
+    public async Task OlderPoolVisitsEveryElementOnceWithinItsLimit()
+    {
+        var gauge = new Gauge();
+
+        await new OlderTaskPool(Values, 4, gauge.RunAsync).RunAsync();
+
+        Assert.Equal(Values, gauge.Done.OrderBy(v => v));
+        Assert.InRange(gauge.Most, 1, 4);
+    }
+}

@@ -88,7 +88,7 @@ public class EventPipelineTests
         var faulted = new Task(() => throw new InvalidOperationException("task failed"));
         queue.Add(faulted);
         await WaitUntil(() => faulted.IsCompleted);
-        queue.Add(Task.Delay(1));
+        queue.Add(() => { });
         await WaitUntil(() => !reporter.Reports.IsEmpty);
         queue.Stop();
 

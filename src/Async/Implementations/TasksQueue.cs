@@ -95,14 +95,14 @@ namespace Cyvatra.Libraries.CSharp.Server.Async.Implementations
                 pool.Add(task);
                 // Faults are checked only when another task arrives, so a failure may wait to be
                 // reported until the next Add.
-                var failed = pool.Where(t => t.IsFaulted);
-                foreach (var exception in failed.Select(t => t.Exception))
+                var finished = pool.Where(t => t.IsCompleted).ToList();
+                foreach (var exception in finished.Where(t => t.IsFaulted).Select(t => t.Exception))
                 {
                     await this.reporter.ProcessExceptionAsync(this.tag, exception);
                 }
                 // Keeps only unfinished tasks, so each fault is reported once and the pool does
                 // not grow without bound.
-                pool = pool.Where(t => !t.IsCompleted).ToList();
+                pool = pool.Except(finished).ToList();
             }
         }
 

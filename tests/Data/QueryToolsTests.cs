@@ -42,6 +42,47 @@ public class QueryToolsTests
     }
 
     [Fact]
+    public async Task ReadRepositoryFindsByIdUntracked()
+    {
+        var connection = TestDb.OpenConnection();
+        TestDb.Seed(TestDb.Create(connection), 1);
+        using var provider = new ServiceCollection()
+            .AddDbContext<TestDbContext>(o => o.UseSqlite(connection))
+            .AddScoped<IReadFactory, BaseReadFactory<TestDbContext>>()
+            .BuildServiceProvider();
+
+        var item = await provider.GetRequiredService<IReadFactory>().Get<Item>().FindAsync(1);
+
+        Assert.NotNull(item);
+        Assert.Empty(provider.GetRequiredService<TestDbContext>().ChangeTracker.Entries());
+    }
+
+    private class MappedCrudFactory : BaseCrudFactory<TestDbContext>
+    {
+        public MappedCrudFactory(IServiceProvider provider) : base(provider)
+        {
+        }
+
+        protected override void FillSpecificRepositories(Dictionary<Type, Type> typesСompliance)
+            => typesСompliance[typeof(Item)] = typeof(CrudRepository<Item, TestDbContext>);
+    }
+
+    [Fact]
+    public void FactorySubclassHandsOutTheMappedRepository()
+    {
+        using var provider = new ServiceCollection()
+            .AddDbContext<TestDbContext>(o => o.UseSqlite(TestDb.OpenConnection()))
+            .AddScoped<CrudRepository<Item, TestDbContext>>()
+            .AddScoped<ICrudFactory, MappedCrudFactory>()
+            .BuildServiceProvider();
+        using var scope = provider.CreateScope();
+
+        var repository = scope.ServiceProvider.GetRequiredService<ICrudFactory>().Get<Item>();
+
+        Assert.Same(scope.ServiceProvider.GetRequiredService<CrudRepository<Item, TestDbContext>>(), repository);
+    }
+
+    [Fact]
     public async Task SelectorIncludesFiltersOrdersPagesAndCounts()
     {
         using var db = TestDb.Create();

@@ -33,7 +33,7 @@ namespace Cyvatra.Libraries.CSharp.Server.Contexts.Repositories.Implementations
             this.self = this;
         }
 
-        protected void FillSpecificRepositories(Dictionary<Type, Type> typesСompliance)
+        protected virtual void FillSpecificRepositories(Dictionary<Type, Type> typesСompliance)
         {
         }
         

@@ -27,7 +27,7 @@ namespace Cyvatra.Libraries.CSharp.Server.Contexts.Repositories.Implementations
             self = this;
         }
 
-        protected void FiilSpecificRepositories(Dictionary<Type, Type> typesСompliance)
+        protected virtual void FiilSpecificRepositories(Dictionary<Type, Type> typesСompliance)
         {
         }
 

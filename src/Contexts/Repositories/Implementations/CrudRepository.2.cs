@@ -69,8 +69,8 @@ public class CrudRepository<TData> : ICrudRepository<TData> where TData : class,
     protected virtual IQueryable<TData> DefaultIncludes(IQueryable<TData> query) => query;
     Selector<TData> IReadRepository<TData>.Selector() => new(self.Query());
     /// <summary>
-    /// Query and the methods built on it go through PrepareQuery. Find(long), Count, Any and All
-    /// read Set directly and skip that filter.
+    /// Query and the methods built on it go through PrepareQuery. Count, Any and All read Set
+    /// directly and skip that filter.
     /// </summary>
     IQueryable<TData> IReadRepository<TData>.Query() => PrepareQuery(Set);
     IQueryable<TData> IReadRepository<TData>.Where(Expression<Func<TData, bool>> predicate) => self.Query().Where(predicate);
@@ -88,7 +88,7 @@ public class CrudRepository<TData> : ICrudRepository<TData> where TData : class,
     bool IReadRepository<TData>.All(Expression<Func<TData, bool>> predicate) => Set.All(predicate);
     SortedDictionary<TKey, TData> IReadRepository<TData>.ToHashMap<TKey>(Func<TData, TKey> keySelector)
         => self.ToHashMapAsync(keySelector).Result;
-    async Task<TData?> IReadRepository<TData>.FindAsync(long id) => await Set.SingleOrDefaultAsync(e => e!.Id == id);
+    async Task<TData?> IReadRepository<TData>.FindAsync(long id) => await self.Query().SingleOrDefaultAsync(e => e!.Id == id);
     async Task<TData?> IReadRepository<TData>.FindAsync(Expression<Func<TData, bool>> predicate) => await self.Query().SingleOrDefaultAsync(predicate);
     async Task<TData?> IReadRepository<TData>.FindAsync(long id, Includes<TData> includes)
         => await includes.Apply(self.Query(), DefaultIncludes).SingleOrDefaultAsync(e => e!.Id == id);

@@ -96,4 +96,37 @@ public class EventPipelineTests
         Assert.Equal("ITasksQueue", report.Tag);
         Assert.Equal("task failed", report.Exception.InnerException.Message);
     }
+
+    private class SlowReporter : IBugReporter
+    {
+        public RecordingReporter Recorded { get; } = new();
+
+        public Abstractions.Reports.Models.BugReport ProcessException(string tag, Exception exception, string description = "")
+            => Recorded.ProcessException(tag, exception, description);
+
+        public async Task<Abstractions.Reports.Models.BugReport> ProcessExceptionAsync(string tag, Exception exception, string description = "")
+        {
+            await Task.Delay(20);
+            return Recorded.ProcessException(tag, exception, description);
+        }
+    }
+
+    [Fact]
+    public async Task TasksQueueRunsAgainAfterItsThreadLeftTheLoop()
+    {
+        var reporter = new SlowReporter();
+        ITasksQueue queue = new TasksQueue(reporter);
+        queue.Run();
+        var faulted = new Task(() => throw new InvalidOperationException("task failed"));
+        queue.Add(faulted);
+        await WaitUntil(() => faulted.IsCompleted);
+        queue.Add(() => { });
+        await WaitUntil(() => !reporter.Recorded.Reports.IsEmpty);
+
+        queue.Run();
+        var ran = new TaskCompletionSource();
+        queue.Add(() => ran.SetResult());
+        await ran.Task;
+        queue.Stop();
+    }
 }

@@ -4,6 +4,7 @@ using Cyvatra.Libraries.CSharp.Server.Async.Pool.Models;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 using OlderTaskPool = Cyvatra.Libraries.CSharp.Server.Async.TaskPool<int>;
+using OlderNumberPool = Cyvatra.Libraries.CSharp.Server.Async.TaskPool;
 
 namespace Cyvatra.Libraries.CSharp.Server.Tests.Background;
 
@@ -89,19 +90,20 @@ public class PoolTests
     }
 
     [Fact]
-    public async Task FailureOnErrorStopsThePoolAndSurfacesTheHandlersException()
+    public async Task FailureOnErrorStopsThePoolAndThrowsEveryWorkersFailure()
     {
         var processed = 0;
+        var bothEntered = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
 
-        var error = await Assert.ThrowsAsync<InvalidOperationException>(() => TaskPool.RunAsync(Values, 1, async v =>
+        var error = await Assert.ThrowsAsync<AggregateException>(() => TaskPool.RunAsync(Values, 2, async v =>
         {
-            await Task.Yield();
-            Interlocked.Increment(ref processed);
-            if (v == 3) throw new InvalidOperationException("item 3");
+            if (Interlocked.Increment(ref processed) == 2) bothEntered.SetResult();
+            await bothEntered.Task;
+            throw new InvalidOperationException($"item {v}");
         }));
 
-        Assert.Equal("item 3", error.Message);
-        Assert.Equal(3, processed);
+        Assert.Equal(new[] { "item 1", "item 2" }, error.Flatten().InnerExceptions.Select(e => e.Message).OrderBy(m => m));
+        Assert.Equal(2, processed);
     }
 
     [Fact]
@@ -142,5 +144,21 @@ public class PoolTests
 
         Assert.Equal(Values, gauge.Done.OrderBy(v => v));
         Assert.InRange(gauge.Most, 1, 4);
+    }
+
+    [Fact]
+    public async Task OlderPoolRunsEveryJobWhenOneFailsAndThrowsItsFailure()
+    {
+        var ran = new System.Collections.Concurrent.ConcurrentBag<int>();
+
+        var error = await Assert.ThrowsAsync<AggregateException>(() => OlderNumberPool.RunAsync(2, 10, async n =>
+        {
+            await Task.Yield();
+            ran.Add(n);
+            if (n == 1) throw new InvalidOperationException("number 1");
+        }));
+
+        Assert.Equal(Enumerable.Range(0, 10), ran.OrderBy(n => n));
+        Assert.Equal("number 1", Assert.Single(error.InnerExceptions).Message);
     }
 }

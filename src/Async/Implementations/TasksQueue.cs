@@ -54,8 +54,8 @@ namespace Cyvatra.Libraries.CSharp.Server.Async.Implementations
 
         void ITasksQueue.Run()
         {
-            // Starts the thread only once; a second call sees it alive and returns.
-            if (thread?.IsAlive ?? true) { return; }
+            // Starts the thread only once; a later call sees it started, alive or ended, and returns.
+            if (thread?.ThreadState != ThreadState.Unstarted) { return; }
             this.thread.Start();
         }
 

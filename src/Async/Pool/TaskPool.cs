@@ -167,7 +167,8 @@ namespace Cyvatra.Libraries.CSharp.Server.Async.Pool
                 tasks.Add(task);
             }
             
-            await Task.WhenAll(tasks);
+            // Waits for every worker without rethrowing; RunAsync reads the faulted ones.
+            await ((Task)Task.WhenAll(tasks)).ConfigureAwait(ConfigureAwaitOptions.SuppressThrowing);
             
             return tasks;
         }

@@ -32,6 +32,22 @@ public class QueriesTests
     }
 
     [Fact]
+    public void StoredQueryStopsAtTheEndOfAnExactMultipleOfThePageSize()
+    {
+        IQueriesStorage storage = new QueriesStorage();
+        var container = storage.Add(Enumerable.Range(1, 20), 10);
+        _ = new[] { container.Next, container.Next };
+        var expiry = container.ExpirationTime;
+
+        var third = container.Next;
+        var fourth = container.Next;
+
+        Assert.Empty(third.Data);
+        Assert.Equal(expiry, container.ExpirationTime);
+        Assert.Equal(3, fourth.Navigation.CurrentPage);
+    }
+
+    [Fact]
     public void StoredQueriesAreFoundByIdAndPreviewedUntilTheyExpire()
     {
         IQueriesStorage storage = new QueriesStorage();

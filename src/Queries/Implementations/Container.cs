@@ -20,8 +20,9 @@ internal class Container<T> : IQueryContainer<T> {
     Query<T> IQueryContainer<T>.Next {
         get {
             // Past the end, this returns an empty page without advancing or extending expiry. With
-            // 25 elements and 10 per page, skips 0, 10 and 20 give pages; skip 30 is past the end.
-            if (skip > elementsInQuery) {
+            // 25 elements and 10 per page, skips 0, 10 and 20 give pages; skip 30 is past the end,
+            // as skip 20 is with 20 elements.
+            if (skip >= elementsInQuery) {
                 return new Query<T>(id, expirationTime, new List<T>(), BuildNavigation(0));
             }
 

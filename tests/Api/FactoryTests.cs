@@ -26,7 +26,7 @@ public class FactoryTests
         Assert.Equal(HttpStatusCode.NotFound, notFound.StatusCode);
         Assert.Equal("Not found Item with ID (#5) not found.", notFound.Message);
         Assert.Equal("first", logic.Message);
-        Assert.Equal(new[] { 2 }, logic.Errors.Select(e => e.Code));
+        Assert.Equal(new[] { 1, 2 }, logic.Errors.Select(e => e.Code));
         Assert.Equal((HttpStatusCode.Conflict, "clash", (object)9), (custom.StatusCode, custom.Message, custom.Data));
     }
 

@@ -42,7 +42,7 @@ public class ProtocolController : BaseApiController
     public ActionResult Throw(string kind) => kind switch
     {
         "http" => throw Responses.Exceptions.NotFound("gone"),
-        "logic" => throw Responses.Exceptions.LogicError(new LogicError(7, "Seven", "bad"), new LogicError(8, "Eight")),
+        "logic" => throw Responses.Exceptions.LogicError(new LogicErrorsSet(new LogicError(7, "Seven", "bad"), new LogicError(8, "Eight"))),
         _ => throw new InvalidOperationException("boom"),
     };
 

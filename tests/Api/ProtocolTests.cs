@@ -51,7 +51,7 @@ public class ProtocolTests
         Assert.Equal(422, (int)logic.StatusCode);
         Assert.Equal(7, (int)logicBody["code"]);
         Assert.Equal("Seven", (string)logicBody["code_as_string"]);
-        Assert.Equal(new[] { 8 }, logicBody["errors"].Select(e => (int)e["code"]));
+        Assert.Equal(new[] { 7, 8 }, logicBody["errors"].Select(e => (int)e["code"]));
     }
 
     [Fact]

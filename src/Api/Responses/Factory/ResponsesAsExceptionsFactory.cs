@@ -237,15 +237,14 @@ namespace Cyvatra.Libraries.CSharp.Server.Api.Responses.Factory
 
             var firstError = container.TopError;
 
-            // Only the errors after the top one are passed. This path builds the response itself,
-            // so the top error does not appear in the errors list, unlike the single-error
-            // constructors.
+            // This path builds the response itself, so every error of the set is passed, the top
+            // one included, as the single-error constructors list it.
             return CustomErrorResponse(
                 firstError.Code,
                 firstError.CodeAsString,
                 firstError.Message,
                 firstError.Data,
-                container.Errors.Skip(1));
+                container.Errors);
         }
 
         /// <summary>

@@ -8,19 +8,16 @@ namespace Cyvatra.Libraries.CSharp.Server.Api;
 /// </summary>
 public class BaseApiController : ControllerBase
 {
-    public BaseApiController()
-    {
-        // The response factory is created once per controller instance with the HttpContext that
-        // the base class exposes at construction time.
-        Responses = new ResponsesFactory(HttpContext);
-    }
+    // The response factory is created once per controller instance, on first use, with the
+    // HttpContext that the framework sets after construction.
+    private ResponsesFactory responses;
 
     #region Properties
 
     /// <summary>
     ///     Gets the factory for creating API responses
     /// </summary>
-    public ResponsesFactory Responses { get; }
+    public ResponsesFactory Responses => responses ??= new ResponsesFactory(HttpContext);
 
     #endregion
 }

@@ -49,6 +49,9 @@ public class ProtocolController : BaseApiController
     [HttpGet("raw/{status}")]
     public ActionResult Raw(int status) => StatusCode(status);
 
+    [HttpGet("text/{status}")]
+    public ActionResult Text(int status) => StatusCode(status, "plain words");
+
     [HttpGet("items")]
     public async Task<ActionResult> List(SelectParameters parameters)
         => Responses.Ok(await SelectResult.BuildAsync(db.Items.OrderBy(i => i.Rank), parameters, i => i.Name));

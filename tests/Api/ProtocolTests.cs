@@ -2,6 +2,8 @@ using System.Net;
 using Cyvatra.Libraries.CSharp.Abstractions.Reports;
 using Cyvatra.Libraries.CSharp.Server.Api.Responses;
 using Cyvatra.Libraries.CSharp.Server.Tests.Support;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -49,6 +51,7 @@ public class ProtocolTests
         Assert.Equal("gone", (string)httpBody["message"]);
         Assert.Equal(Header(http, "Trace-Id"), (string)httpBody["trace_id"]);
         Assert.Equal(422, (int)logic.StatusCode);
+        Assert.Equal(Header(logic, "Trace-Id"), (string)logicBody["trace_id"]);
         Assert.Equal(7, (int)logicBody["code"]);
         Assert.Equal("Seven", (string)logicBody["code_as_string"]);
         Assert.Equal(new[] { 7, 8 }, logicBody["errors"].Select(e => (int)e["code"]));
@@ -61,6 +64,7 @@ public class ProtocolTests
 
         var (notFound, notFoundBody) = await GetAsync(client, "/no/such/path");
         var (unprocessable, unprocessableBody) = await GetAsync(client, "/api/raw/422");
+        var (text, textBody) = await GetAsync(client, "/api/text/403");
 
         Assert.Equal(HttpStatusCode.NotFound, notFound.StatusCode);
         Assert.Equal("NotFound", (string)notFoundBody["status_code_as_string"]);
@@ -68,6 +72,8 @@ public class ProtocolTests
         Assert.Equal(422, (int)unprocessable.StatusCode);
         Assert.Equal(-1, (int)unprocessableBody["code"]);
         Assert.False(string.IsNullOrEmpty((string)unprocessableBody["trace_id"]));
+        Assert.Equal(HttpStatusCode.Forbidden, text.StatusCode);
+        Assert.Equal("plain words", (string)textBody["message"]);
     }
 
     [Fact]
@@ -89,6 +95,23 @@ public class ProtocolTests
             Assert.Equal("/api/throw/unknown", report.Tag);
             Assert.Equal("boom", report.Exception.Message);
         }
+    }
+
+    [Fact]
+    public async Task FailingReporterLeavesTheResponseStreamToTheOuterHandlers()
+    {
+        var client = await TestApp.StartAsync(
+            services: s => s.AddTransient<IBugReporter>(_ => throw new InvalidOperationException("reporter down")),
+            outerPipeline: app => app.Use(async (context, next) =>
+            {
+                try { await next(context); }
+                catch (InvalidOperationException) { context.Response.StatusCode = 500; await context.Response.WriteAsync("outer"); }
+            }));
+
+        var response = await client.GetAsync("/api/throw/unknown");
+
+        Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
+        Assert.Equal("outer", await response.Content.ReadAsStringAsync());
     }
 
     [Fact]

@@ -15,7 +15,8 @@ public static class TestApp
 {
     public static async Task<HttpClient> StartAsync(
         Action<ApiResponseHandlingOptions> options = null,
-        Action<IServiceCollection> services = null)
+        Action<IServiceCollection> services = null,
+        Action<WebApplication> outerPipeline = null)
     {
         var connection = TestDb.OpenConnection();
         TestDb.Seed(TestDb.Create(connection), 25);
@@ -28,6 +29,7 @@ public static class TestApp
         services?.Invoke(builder.Services);
 
         var app = builder.Build();
+        outerPipeline?.Invoke(app);
         app.UseCyvatraApiProtocol();
         app.MapControllers();
         await app.StartAsync();

@@ -132,13 +132,18 @@ namespace Cyvatra.Libraries.CSharp.Server.Api.Responses
             catch (Exception e)
             {
                 // Reporters run before the 500 body is written, so a reporter failure escapes this
-                // catch and no structured reply is sent.
+                // catch and no structured reply is sent; the finally below hands the client's
+                // stream back to the outer handlers.
                 await ProcessExceptionsAsync(context.Request.Path, e)
                     .ConfigureAwait(false);
                 var factory = new ResponsesAsExceptionsFactory(context);
                 var error = factory.InternalServerError();
                 await CompleteApiResponseAsync(context, error, defaultBody)
                     .ConfigureAwait(false);
+            }
+            finally
+            {
+                context.Response.Body = defaultBody;
             }
         }
 
@@ -163,9 +168,8 @@ namespace Cyvatra.Libraries.CSharp.Server.Api.Responses
         }
 
         /// <summary>
-        /// Unmarked error bodies are parsed as a JSON object and nested under Data. A non-object
-        /// body, for example plain text, makes DeserializeObject throw out of this method. An empty
-        /// body gives null Data.
+        /// Unmarked error bodies are parsed as JSON and nested under Data. A body that is not JSON,
+        /// for example plain text, becomes the Message. An empty body gives null Data.
         /// </summary>
         private async Task CompleteHttpErroResponse(HttpContext context, Stream defaultBody, string content)
         {
@@ -178,12 +182,16 @@ namespace Cyvatra.Libraries.CSharp.Server.Api.Responses
             else
             {
                 var statusCode = (HttpStatusCode)response.StatusCode;
-                var contentObject = JsonConvert.DeserializeObject<JObject>(content);
+                JToken contentObject = null;
+                string message = null;
+                try { contentObject = JsonConvert.DeserializeObject<JToken>(content); }
+                catch (JsonException) { message = content; }
                 var result = new HttpErrorResponse
                 {
                     TraceId = context.PrepareTraceIdentifier(),
                     StatusCode = statusCode,
                     StatusCodeAsString = statusCode.ToString(),
+                    Message = message,
                     Data = contentObject,
                 };
                 await CompleteApiResponseAsync(context, result, defaultBody)

@@ -88,10 +88,10 @@ public static class SelectResult
     public static int PrepareTake(ISelectParameters parameters, int minimumTake, int maximumTake)
     {
         // For example, take = 0 becomes minimumTake (1), take = 500 becomes maximumTake (100), and
-        // take = 40 stays 40.
+        // take = 40 stays 40; with minimumTake = 10, take = 5 becomes 10.
         var take = parameters.Take;
 
-        if (take < 1)
+        if (take < minimumTake)
         {
             take = minimumTake;
         }

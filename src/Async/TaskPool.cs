@@ -45,17 +45,27 @@ namespace Cyvatra.Libraries.CSharp.Server.Async
 
                 return this.actionOnItem(element);
             }
-            catch
+            catch (Exception exception)
             {
-                return Task.CompletedTask;
+                return Task.FromException(exception);
             }
         }
 
-        public Task RunAsync()
+        public async Task RunAsync()
         {
             // Count enumerates the elements once more; one job per element hands each element out
             // exactly once.
-            return this.pool.RunAsync(this.elements.Count());
+            try
+            {
+                await this.pool.RunAsync(this.elements.Count());
+            }
+            finally
+            {
+                // The used enumerator is released and a fresh one taken, so a later run starts
+                // again from the first element.
+                this.enumerator.Dispose();
+                this.enumerator = this.elements.GetEnumerator();
+            }
         }
     }
 

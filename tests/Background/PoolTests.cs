@@ -15,6 +15,7 @@ public class Gauge
 {
     private int running;
     private int most;
+    public int DisposedHandlers;
     public readonly System.Collections.Concurrent.ConcurrentBag<int> Done = new();
 
     public int Most => most;
@@ -37,7 +38,7 @@ public class Gauge
     }
 }
 
-public class GaugeHandler : ITaskPoolHandler<int>
+public class GaugeHandler : ITaskPoolHandler<int>, ITaskPoolHandler<IEnumerable<int>>, IDisposable
 {
     private readonly Gauge gauge;
 
@@ -47,6 +48,13 @@ public class GaugeHandler : ITaskPoolHandler<int>
     }
 
     public Task ProcessAsync(int value, CancellationToken cancellationToken) => gauge.RunAsync(value);
+
+    public async Task ProcessAsync(IEnumerable<int> values, CancellationToken cancellationToken)
+    {
+        foreach (var value in values) await gauge.RunAsync(value);
+    }
+
+    public void Dispose() => Interlocked.Increment(ref gauge.DisposedHandlers);
 }
 
 /// <summary>
@@ -80,13 +88,18 @@ public class PoolTests
         var handled = await TaskPool.Process(Values)
             .WithHandler<GaugeHandler>(provider.GetRequiredService<IServiceScopeFactory>())
             .RunAsync(new TaskPoolOptions(4));
+        var handledInChunks = await TaskPool.ProcessInChunks(Values)
+            .WithHandler<GaugeHandler>(provider.GetRequiredService<IServiceScopeFactory>())
+            .RunAsync(new TaskPoolWithChunksOptions(5, 2));
 
         Assert.Equal(4, chunked.TotalCount);
         Assert.Equal(new[] { 2, 6, 6, 6 }, chunks.Select(c => c.Length).OrderBy(n => n));
         Assert.Equal(Values, chunks.SelectMany(c => c).OrderBy(v => v));
         Assert.Equal(20, handled.SucceedCount);
-        Assert.Equal(Values, gauge.Done.OrderBy(v => v));
+        Assert.Equal(4, handledInChunks.SucceedCount);
+        Assert.Equal(Values.Concat(Values).OrderBy(v => v), gauge.Done.OrderBy(v => v));
         Assert.InRange(gauge.Most, 1, 4);
+        Assert.Equal(4 + 2, gauge.DisposedHandlers);
     }
 
     [Fact]

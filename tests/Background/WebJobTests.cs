@@ -9,9 +9,18 @@ public class GatedJob : IWebJob
 {
     public TaskCompletionSource<bool> Gate { get; } = new(TaskCreationOptions.RunContinuationsAsynchronously);
 
+    public int Runs { get; private set; }
+
+    public Action Starting { get; set; }
+
     public string Name => "gated";
 
-    public Task<bool> Execute() => Gate.Task;
+    public Task<bool> Execute()
+    {
+        Runs++;
+        Starting?.Invoke();
+        return Gate.Task;
+    }
 }
 
 /// <summary>
@@ -35,6 +44,22 @@ public class WebJobTests
         Assert.True(await first);
         Assert.True(await waiter);
         Assert.False(executor.IsExecuted(job));
+    }
+
+    [Fact]
+    public async Task CallerArrivingWhileTheJobStartsDoesNotRunItAgain()
+    {
+        IJobExecutor executor = new ConcurentJobExecutor();
+        var job = new GatedJob();
+        Task<bool> second = null;
+        job.Starting = () => { job.Starting = null; second = executor.ExecuteAsync(job); };
+
+        var first = executor.ExecuteAsync(job);
+        job.Gate.SetResult(true);
+
+        Assert.True(await first);
+        Assert.False(await second);
+        Assert.Equal(1, job.Runs);
     }
 
     [Fact]

@@ -105,18 +105,27 @@ namespace Cyvatra.Libraries.CSharp.Server.Async.Pool
             return await RunAsync<T, THandler>(values, options, scope);
         }
 
-        public static Task<TaskPoolResult> RunAsync<T, THandler>(IEnumerable<T> values, TaskPoolOptions options, IServiceScope scope) where THandler : class, ITaskPoolHandler<T>
+        public static async Task<TaskPoolResult> RunAsync<T, THandler>(IEnumerable<T> values, TaskPoolOptions options, IServiceScope scope) where THandler : class, ITaskPoolHandler<T>
         {
-            return RunAsync(values,
+            var handlerScopes = new List<IServiceScope>();
+            try
+            {
+                return await RunAsync(values,
                             options, 
                             () => 
                             { 
                                 // Each worker gets its own child scope, so scoped services such as
                                 // a DbContext are not shared across parallel handlers. These child
-                                // scopes are never disposed here.
+                                // scopes are disposed once every worker has finished.
                                 var handlerScope = scope.ServiceProvider.CreateScope(); 
+                                handlerScopes.Add(handlerScope);
                                 return (ITaskPoolHandler<T>)handlerScope.ServiceProvider.GetRequiredService<THandler>();
                             });
+            }
+            finally
+            {
+                handlerScopes.ForEach(s => s.Dispose());
+            }
         }
 
 
@@ -158,7 +167,7 @@ namespace Cyvatra.Libraries.CSharp.Server.Async.Pool
             var queue = new ConcurrentQueue<T>(values);
             // The linked source lets one failing worker cancel the others without cancelling the
             // caller's token.
-            var tokenSource = CancellationTokenSource.CreateLinkedTokenSource(options.CancellationToken);
+            using var tokenSource = CancellationTokenSource.CreateLinkedTokenSource(options.CancellationToken);
 
             for (var i = 0; i < concurrentTasks; i++)
             {
@@ -282,15 +291,24 @@ namespace Cyvatra.Libraries.CSharp.Server.Async.Pool
             return await RunWithChunkAsync<T, THandler>(values, options, scope);
         }
 
-        public static Task<TaskPoolResult> RunWithChunkAsync<T, THandler>(IEnumerable<T> values, TaskPoolWithChunksOptions options, IServiceScope scope) where THandler : class, ITaskPoolHandler<IEnumerable<T>>
+        public static async Task<TaskPoolResult> RunWithChunkAsync<T, THandler>(IEnumerable<T> values, TaskPoolWithChunksOptions options, IServiceScope scope) where THandler : class, ITaskPoolHandler<IEnumerable<T>>
         {
-            return RunWithChunkAsync(values,
+            var handlerScopes = new List<IServiceScope>();
+            try
+            {
+                return await RunWithChunkAsync(values,
                             options, 
                             () => 
                             { 
                                 var handlerScope = scope.ServiceProvider.CreateScope(); 
+                                handlerScopes.Add(handlerScope);
                                 return (ITaskPoolHandler<IEnumerable<T>>)handlerScope.ServiceProvider.GetRequiredService<THandler>();
                             });
+            }
+            finally
+            {
+                handlerScopes.ForEach(s => s.Dispose());
+            }
         }
 
         public static Task<TaskPoolResult> RunWithChunkAsync<T>(IEnumerable<T> values, TaskPoolWithChunksOptions options, Func<ITaskPoolHandler<IEnumerable<T>>> handlerFactory)

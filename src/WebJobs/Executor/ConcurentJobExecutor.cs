@@ -34,6 +34,7 @@ public class ConcurentJobExecutor : IJobExecutor
             return false;
         }
 
+        Task<bool> run = null;
         try
         {
             // With waitPrevious, the caller awaits the running task and shares its result instead
@@ -49,12 +50,20 @@ public class ConcurentJobExecutor : IJobExecutor
             }
             else
             {
-                var task = job.Execute();
+                var start = new Task<Task<bool>>(job.Execute);
+                run = start.Unwrap();
 
-                // If another caller stored a task for this name meanwhile, it is overwritten by
-                // this one.
-                task = jobs.AddOrUpdate(job.Name, task, (k, v) => task);
+                // The run is stored before it starts, so if another caller stored a task for this
+                // name meanwhile, this caller does not start the job and is answered as if it had
+                // seen that run.
+                var task = jobs.GetOrAdd(job.Name, run);
+                if (task != run)
+                {
+                    run = null;
+                    return waitPrevious && await task;
+                }
 
+                start.RunSynchronously();
                 return await task;
             }
         }
@@ -65,9 +74,12 @@ public class ConcurentJobExecutor : IJobExecutor
         }
         finally
         {
-            // Removes the entry on every exit, including a waiter's exit, which can drop the entry
-            // of a run still in progress.
-            jobs.TryRemove(job.Name, out var _);
+            // Only the caller that started the run removes its entry, so a waiter's exit cannot
+            // drop the entry of a run still in progress.
+            if (run != null)
+            {
+                jobs.TryRemove(new KeyValuePair<string, Task<bool>>(job.Name, run));
+            }
         }
 
         return false;

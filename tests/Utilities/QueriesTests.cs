@@ -1,5 +1,7 @@
 using Cyvatra.Libraries.CSharp.Server.Queries.Implementations;
 using Cyvatra.Libraries.CSharp.Server.Queries.Interfaces;
+using Cyvatra.Libraries.CSharp.Server.Queries.Interfaces.Model;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -55,6 +57,7 @@ public class QueriesTests
 
         storage.ClearExpired();
         var preview = container.Preview();
+        var read = JsonConvert.DeserializeObject<QueryPreview>(JsonConvert.SerializeObject(preview));
 
         Assert.Same(container, storage.Find<string>(container.Id));
         Assert.Same(container, storage.Find<string>(container.Id.ToString()));
@@ -65,5 +68,6 @@ public class QueriesTests
         Assert.Equal(container.Id, preview.Id);
         Assert.Equal(new DateTimeOffset(container.ExpirationTime).ToUnixTimeSeconds(), preview.ExpirationTime);
         Assert.InRange(preview.ExpirationTime - DateTimeOffset.UtcNow.ToUnixTimeSeconds(), 590, 600);
+        Assert.Equal((preview.Id, preview.ExpirationTime), (read.Id, read.ExpirationTime));
     }
 }

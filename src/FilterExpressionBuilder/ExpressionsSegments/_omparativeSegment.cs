@@ -55,8 +55,8 @@ public class СomparativeSegment<TSource> : IFilteringExpression<TSource>
     }
 
     /// <summary>
-    /// Returns null when the field is unknown or its getter throws, which makes every comparison
-    /// false.
+    /// Returns null when the field is unknown, its getter throws or the value does not convert to
+    /// the field's type, which makes every comparison false.
     /// </summary>
     private int? CompareTo(TSource source, PropertiesStorage<TSource> properties)
     {
@@ -70,7 +70,10 @@ public class СomparativeSegment<TSource> : IFilteringExpression<TSource>
         try      { field = property.Getter.Invoke(source); }
         catch    { return null; }
 
-        object? value = ParseValue(property.Type);
+        object? value = null;
+
+        try      { value = ParseValue(property.Type); }
+        catch    { return null; }
 
         // The comparison is made from the record's side; when only the record's value is null, the
         // sign is flipped so null still sorts below any value.

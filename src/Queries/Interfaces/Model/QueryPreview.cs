@@ -14,6 +14,7 @@ public class QueryPreview {
 
     public QueryPreview() : this(Guid.Empty, 0) { }
 
+    [JsonConstructor]
     public QueryPreview(Guid id, long expirationTime) {
         Id             = id;
         ExpirationTime = expirationTime;

@@ -42,10 +42,10 @@ namespace Cyvatra.Libraries.CSharp.Server.Contexts.Repositories.Implementations
         {
             var t = typeof(TEntity);
 
-            // A registered type is resolved from the container and cast to ICrudRepository; if the
+            // A registered type is resolved from the container and cast to IReadRepository; if the
             // service is missing or of another type, null is returned rather than falling back.
             if (typesСompliance.ContainsKey(t))
-                return provider.GetService(typesСompliance[t]) as ICrudRepository<TEntity>;
+                return provider.GetService(typesСompliance[t]) as IReadRepository<TEntity>;
             else
                 return new ReadRepository<TEntity>(context);
         }

@@ -1,74 +1,76 @@
 using System.Collections.Generic;
 using System.Linq;
-
 using JetBrains.Annotations;
-
-using Cyvatra.Libraries.CSharp.Server.Errors.Models;
-
+using Newtonsoft.Json;
 
 namespace Cyvatra.Libraries.CSharp.Server.Errors.Accessors
 {
     /// <summary>
-    /// Pairs result data with an error set. Status properties are delegated to the set.
+    ///     Entry point for creating <see cref="ResultAccessor" /> instances
     /// </summary>
     [PublicAPI]
-    public sealed class ResultAccessor<TResultData>
+    public static class ResultAccessor
     {
-        private readonly LogicErrorsSet _errors;
-
+        /// <summary>
+        ///     Gets a blank <see cref="ResultAccessor{TResultData}" />
+        /// </summary>
+        /// <typeparam name="TResultData">The type of data that should be in the result</typeparam>
+        /// <returns>The <see cref="ResultAccessor{TResultData}" /> instance</returns>
+        public static ResultAccessor<TResultData> Build<TResultData>()
+            => new();
 
         /// <summary>
-        /// LogicErrorsSet.Ok builds a new set each time, so accessors never share error state
-        /// through it.
+        ///     Gets a populated <see cref="ResultAccessor{TResultData}" /> based on either a result to return or error to provide
         /// </summary>
-        public ResultAccessor() : this(default, LogicErrorsSet.Ok) {}
-
-
-        public ResultAccessor(TResultData? data) : this(data, LogicErrorsSet.Ok) {}
-        /// <summary>
-        /// Only the old container's non-Ok errors are carried over, through the implicit array
-        /// conversion.
-        /// </summary>
-        public ResultAccessor(Cyvatra.Libraries.CSharp.Server.Errors.Old.LogicErrorContainer container) : this(default, container.Errors) {}
-
-
-        public ResultAccessor(LogicErrorsSet container)                     : this(default,          container) {}
-        public ResultAccessor(params LogicError[]  errors)                  : this(default, new LogicErrorsSet(errors)) {}
-        public ResultAccessor(IEnumerable<LogicError>  errors) : this(default, new LogicErrorsSet(errors)) {}
-
+        /// <param name="data">The data to provide</param>
+        /// <typeparam name="TResultData">The type of data that should be in the result</typeparam>
+        /// <returns>The <see cref="ResultAccessor{TResultData}" /> instance</returns>
+        public static ResultAccessor<TResultData> From<TResultData>(TResultData data)
+            => FromResult(data);
 
         /// <summary>
-        /// Keeps the given set by reference, so later Adds here and on that set affect each other.
+        ///     Gets a populated <see cref="ResultAccessor{TResultData}" /> based on either a result to return or error to provide
         /// </summary>
-        public ResultAccessor(TResultData? data, LogicErrorsSet errors)
-        {
-            _errors = errors;
-            Data    = data;
-        }
-
-
-        public TResultData? Data       { get; }
-        public bool         IsOk       => _errors.IsOk;
-        public bool         HasErrors  => _errors.HasErrors;
-        public LogicError   TopError   => _errors.TopError;
-        public LogicError[] Errors     => _errors.Errors;
-
-
-        public void Add(params LogicError[] errors) => Add(errors.AsEnumerable());
-
+        /// <param name="errors">The errors to provide</param>
+        /// <typeparam name="TResultData">The type of data that should be in the result</typeparam>
+        /// <returns>The <see cref="ResultAccessor{TResultData}" /> instance</returns>
+        public static ResultAccessor<TResultData> From<TResultData>(params LogicError[] errors)
+            => FromErrors<TResultData>(errors.AsEnumerable());
 
         /// <summary>
-        /// Unlike LogicErrorsSet.Add, a null sequence throws here.
+        ///     Gets a populated <see cref="ResultAccessor{TResultData}" /> based on either a result to return or error to provide
         /// </summary>
-        public void Add(IEnumerable<LogicError> errors)
-        {
-            foreach (LogicError error in errors) _errors.Add(error);
-        }
-
+        /// <param name="errors">The errors to provide</param>
+        /// <typeparam name="TResultData">The type of data that should be in the result</typeparam>
+        /// <returns>The <see cref="ResultAccessor{TResultData}" /> instance</returns>
+        public static ResultAccessor<TResultData> From<TResultData>(IEnumerable<LogicError> errors)
+            => FromErrors<TResultData>(errors);
 
         /// <summary>
-        /// Attaches id as the error's Data, which makes even an Ok error count as an error.
+        ///     Gets a populated <see cref="ResultAccessor{TResultData}" /> containing successful data
         /// </summary>
-        public void Add(LogicError error, IdContainer? id) => Add(new LogicError(error, id));
+        /// <param name="result">The result to return</param>
+        /// <typeparam name="TResultData">The type of data that should be in the result</typeparam>
+        /// <returns>The <see cref="ResultAccessor{TResultData}" /> instance</returns>
+        public static ResultAccessor<TResultData> FromResult<TResultData>(TResultData result)
+            => new(result, LogicErrorsSet.Ok);
+
+        /// <summary>
+        ///     Gets a populated <see cref="ResultAccessor{TResultData}" /> containing failed data
+        /// </summary>
+        /// <param name="errors">The errors to add</param>
+        /// <typeparam name="TResultData">The type of data that should be in the result</typeparam>
+        /// <returns>The <see cref="ResultAccessor{TResultData}" /> instance</returns>
+        public static ResultAccessor<TResultData> FromErrors<TResultData>(params LogicError[] errors)
+            => FromErrors<TResultData>(errors.AsEnumerable());
+
+        /// <summary>
+        ///     Gets a populated <see cref="ResultAccessor{TResultData}" /> containing failed data
+        /// </summary>
+        /// <param name="errors">The errors to add</param>
+        /// <typeparam name="TResultData">The type of data that should be in the result</typeparam>
+        /// <returns>The <see cref="ResultAccessor{TResultData}" /> instance</returns>
+        public static ResultAccessor<TResultData> FromErrors<TResultData>(IEnumerable<LogicError> errors)
+            => new(default, new LogicErrorsSet(errors));
     }
 }

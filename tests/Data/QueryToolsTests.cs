@@ -63,8 +63,8 @@ public class QueryToolsTests
         {
         }
 
-        protected override void FillSpecificRepositories(Dictionary<Type, Type> typesСompliance)
-            => typesСompliance[typeof(Item)] = typeof(CrudRepository<Item, TestDbContext>);
+        protected override void FillSpecificRepositories(Dictionary<Type, Type> typesCompliance)
+            => typesCompliance[typeof(Item)] = typeof(CrudRepository<Item, TestDbContext>);
     }
 
     [Fact]

@@ -15,7 +15,7 @@ namespace Cyvatra.Libraries.CSharp.Server.Contexts.Repositories.Implementations
         /// generic CrudRepository.
         /// </summary>
         private readonly IServiceProvider provider;
-        private readonly Dictionary<Type, Type> typesСompliance;
+        private readonly Dictionary<Type, Type> typesCompliance;
         private readonly ICrudFactory self;
 
         private TContext DefaultContext => provider.GetRequiredService<TContext>();
@@ -24,16 +24,16 @@ namespace Cyvatra.Libraries.CSharp.Server.Contexts.Repositories.Implementations
         {
             this.provider = provider;
             
-            this.typesСompliance = new Dictionary<Type, Type>();
+            this.typesCompliance = new Dictionary<Type, Type>();
             // Filled before self is set; the map starts empty unless a subclass's
             // FillSpecificRepositories adds to it.
-            FillSpecificRepositories(this.typesСompliance);
+            FillSpecificRepositories(this.typesCompliance);
             
             // self lets explicit interface members call other explicit members of ICrudFactory.
             this.self = this;
         }
 
-        protected virtual void FillSpecificRepositories(Dictionary<Type, Type> typesСompliance)
+        protected virtual void FillSpecificRepositories(Dictionary<Type, Type> typesCompliance)
         {
         }
         
@@ -51,10 +51,10 @@ namespace Cyvatra.Libraries.CSharp.Server.Contexts.Repositories.Implementations
         ICrudRepository<TEntity> ICrudFactory.Get<TEntity>(DbContext context)
         {
             var type = typeof(TEntity);
-            if(typesСompliance.ContainsKey(type)) {
+            if(typesCompliance.ContainsKey(type)) {
                 // The mapped type is resolved from the provider; if that service is missing or the
                 // cast fails, the result is null.
-                return provider.GetService(typesСompliance[type]) as ICrudRepository<TEntity>;
+                return provider.GetService(typesCompliance[type]) as ICrudRepository<TEntity>;
             } else {
                 // Unmapped types get a new repository bound to the given context for each call.
                 return new CrudRepository<TEntity>(context);

@@ -9,7 +9,7 @@ namespace Cyvatra.Libraries.CSharp.Server.Contexts.Repositories.Implementations
     public partial class BaseReadFactory<TContext> : IReadFactory where TContext : DbContext
     {
         private readonly IServiceProvider provider;
-        private readonly Dictionary<Type, Type> typesСompliance;
+        private readonly Dictionary<Type, Type> typesCompliance;
         private readonly IReadFactory self;
 
         private TContext DefaultContext => provider.GetRequiredService<TContext>();
@@ -18,16 +18,16 @@ namespace Cyvatra.Libraries.CSharp.Server.Contexts.Repositories.Implementations
         {
             this.provider = provider;
 
-            typesСompliance = new Dictionary<Type, Type>();
+            typesCompliance = new Dictionary<Type, Type>();
             // Runs once in the constructor, so registrations cannot change afterwards.
-            FiilSpecificRepositories(typesСompliance);
+            FillSpecificRepositories(typesCompliance);
             
             // Kept as the interface so explicit implementations can call each other, as Get
             // without a context does.
             self = this;
         }
 
-        protected virtual void FiilSpecificRepositories(Dictionary<Type, Type> typesСompliance)
+        protected virtual void FillSpecificRepositories(Dictionary<Type, Type> typesCompliance)
         {
         }
 
@@ -44,8 +44,8 @@ namespace Cyvatra.Libraries.CSharp.Server.Contexts.Repositories.Implementations
 
             // A registered type is resolved from the container and cast to IReadRepository; if the
             // service is missing or of another type, null is returned rather than falling back.
-            if (typesСompliance.ContainsKey(t))
-                return provider.GetService(typesСompliance[t]) as IReadRepository<TEntity>;
+            if (typesCompliance.ContainsKey(t))
+                return provider.GetService(typesCompliance[t]) as IReadRepository<TEntity>;
             else
                 return new ReadRepository<TEntity>(context);
         }

@@ -44,12 +44,11 @@ namespace Cyvatra.Libraries.CSharp.Server.Slack
         Task<BugReport> IBugReporter.ProcessExceptionAsync(string tag, Exception exception, string description)
         {
             // If reporter is null, a bare report is returned without sending anything.
-            var t = reporter switch
+            return reporter switch
             {
-                null => Task<BugReport>.FromResult(new BugReport(tag, exception, description)),
+                null => Task.FromResult(new BugReport(tag, exception, description)),
                 _ => reporter.ProcessExceptionAsync(tag, exception, description),
             };
-            return t;
         }
     }
 }

@@ -78,9 +78,9 @@ public class CrudRepository<TData> : ICrudRepository<TData> where TData : class,
     /// SingleOrDefault throws when more than one row matches, so a predicate given to Find must
     /// identify at most one record.
     /// </summary>
-    TData? IReadRepository<TData>.Find(long id) => ((IReadRepository<TData>)self).Find(e => e!.Id == id);
+    TData? IReadRepository<TData>.Find(long id) => self.Find(e => e!.Id == id);
     TData? IReadRepository<TData>.Find(Expression<Func<TData, bool>> predicate) => self.Query().SingleOrDefault(predicate);
-    bool IReadRepository<TData>.Exist(long id) => ((IReadRepository<TData>)self).Any(e => e!.Id == id);
+    bool IReadRepository<TData>.Exist(long id) => self.Any(e => e!.Id == id);
     long IReadRepository<TData>.Count() => Set.LongCount();
     long IReadRepository<TData>.Count(Expression<Func<TData, bool>> predicate) => Set.LongCount(predicate);
     bool IReadRepository<TData>.Any() => Set.Any();
@@ -173,18 +173,18 @@ public class CrudRepository<TData> : ICrudRepository<TData> where TData : class,
         await Context.SaveChangesAsync();
         return data.Select(e => UpdateResult.Updated(e));
     }
-    DeleteResult IDeleteRepository<TData>.Delete(long id) => ((IDeleteRepository<TData>)this).DeleteAsync(id).Result;
-    DeleteResult IDeleteRepository<TData>.Delete(IEnumerable<long> ids) => ((IDeleteRepository<TData>)this).DeleteAsync(ids).Result;
-    DeleteResult IDeleteRepository<TData>.Delete(Expression<Func<TData, bool>> predicate) => ((IDeleteRepository<TData>)this).DeleteAsync(predicate).Result;
-    DeleteResult IDeleteRepository<TData>.DeleteAll(int step) => ((IDeleteRepository<TData>)this).DeleteAllAsync(step).Result;
-    DeleteResult IDeleteRepository<TData>.SoftDelete(long id) => ((IDeleteRepository<TData>)this).SoftDeleteAsync(id).Result;
-    DeleteResult IDeleteRepository<TData>.SoftDelete(IEnumerable<long> ids) => ((IDeleteRepository<TData>)this).SoftDeleteAsync(ids).Result;
-    DeleteResult IDeleteRepository<TData>.SoftDelete(Expression<Func<TData, bool>> predicate) => ((IDeleteRepository<TData>)this).SoftDeleteAsync(predicate).Result;
-    DeleteResult IDeleteRepository<TData>.SoftDeleteAll(int step) => ((IDeleteRepository<TData>)this).SoftDeleteAllAsync(step).Result;
+    DeleteResult IDeleteRepository<TData>.Delete(long id) => self.DeleteAsync(id).Result;
+    DeleteResult IDeleteRepository<TData>.Delete(IEnumerable<long> ids) => self.DeleteAsync(ids).Result;
+    DeleteResult IDeleteRepository<TData>.Delete(Expression<Func<TData, bool>> predicate) => self.DeleteAsync(predicate).Result;
+    DeleteResult IDeleteRepository<TData>.DeleteAll(int step) => self.DeleteAllAsync(step).Result;
+    DeleteResult IDeleteRepository<TData>.SoftDelete(long id) => self.SoftDeleteAsync(id).Result;
+    DeleteResult IDeleteRepository<TData>.SoftDelete(IEnumerable<long> ids) => self.SoftDeleteAsync(ids).Result;
+    DeleteResult IDeleteRepository<TData>.SoftDelete(Expression<Func<TData, bool>> predicate) => self.SoftDeleteAsync(predicate).Result;
+    DeleteResult IDeleteRepository<TData>.SoftDeleteAll(int step) => self.SoftDeleteAllAsync(step).Result;
     /// <summary>
     /// Wraps the single id in a one-element array, so it takes the same path as the list overload.
     /// </summary>
-    Task<DeleteResult> IDeleteRepository<TData>.DeleteAsync(long id) => ((IDeleteRepository<TData>)this).DeleteAsync(new[] { id });
+    Task<DeleteResult> IDeleteRepository<TData>.DeleteAsync(long id) => self.DeleteAsync(new[] { id });
     Task<DeleteResult> IDeleteRepository<TData>.DeleteAsync(IEnumerable<long> ids)
     {
         if (ids == null) return Task.FromResult(DeleteResult.NoDeleted());
@@ -195,7 +195,7 @@ public class CrudRepository<TData> : ICrudRepository<TData> where TData : class,
     async Task<DeleteResult> IDeleteRepository<TData>.DeleteAsync(Expression<Func<TData, bool>> predicate)
     {
         var data = await Set.Where(predicate).ToArrayAsync();
-        return await ((IDeleteRepository<TData>)this).DeleteAsync(data);
+        return await self.DeleteAsync(data);
     }
     async Task<DeleteResult> IDeleteRepository<TData>.DeleteAsync(IEnumerable<TData> entities)
     {
@@ -219,7 +219,7 @@ public class CrudRepository<TData> : ICrudRepository<TData> where TData : class,
         }
         return result;
     }
-    Task<DeleteResult> IDeleteRepository<TData>.SoftDeleteAsync(long id) => ((IDeleteRepository<TData>)this).SoftDeleteAsync(new[] { id });
+    Task<DeleteResult> IDeleteRepository<TData>.SoftDeleteAsync(long id) => self.SoftDeleteAsync(new[] { id });
     Task<DeleteResult> IDeleteRepository<TData>.SoftDeleteAsync(IEnumerable<long> ids)
     {
         if (ids == null) return Task.FromResult(DeleteResult.NoDeleted());
@@ -248,7 +248,7 @@ public class CrudRepository<TData> : ICrudRepository<TData> where TData : class,
             var data = await Set.Where(e => !e.Deleted).Take(step).ToArrayAsync();
             // Calls SoftDeleteAsync with the loaded batch, which goes to the entity-list overload
             // of the delete interface.
-            result += await ((IDeleteRepository<TData>)this).SoftDeleteAsync(data);
+            result += await self.SoftDeleteAsync(data);
         }
         return result;
     }

@@ -107,7 +107,7 @@ namespace Cyvatra.Libraries.CSharp.Server.Api.Responses
                 {
                     // 422 is reserved for business-rule errors. Every other non-2xx status is
                     // wrapped as an HTTP error.
-                    if (422 == statusCode)
+                    if (StatusCodes.Status422UnprocessableEntity == statusCode)
                     {
                         await CompleteLogicErroResponse(context, defaultBody, content)
                             .ConfigureAwait(false);
@@ -237,7 +237,7 @@ namespace Cyvatra.Libraries.CSharp.Server.Api.Responses
         private Task CompleteApiResponseAsync(HttpContext context, LogicErrorResponse response, Stream defaultBody)
         {
             // Business-rule errors always go out as 422, whatever Code the response carries.
-            var statusCode = 422;
+            var statusCode = StatusCodes.Status422UnprocessableEntity;
             var content = response.ToString();
             return CompleteApiResponseAsync(context, statusCode, defaultBody, content);
         }

@@ -10,7 +10,7 @@ namespace Cyvatra.Libraries.CSharp.Server.Api.Responses
         /// Default strategy of the API project responses' handling.
         /// 
         /// Used in:
-        /// â€¢ all API projects before 'template-api-project-net7-csharp-2208' is used.
+        /// • all API projects before 'template-api-project-net7-csharp-2208' is used.
         /// </summary>
         Default = 1,
 
@@ -18,7 +18,7 @@ namespace Cyvatra.Libraries.CSharp.Server.Api.Responses
         /// Cyvatra strategy of the API project responses' handling.
         /// 
         /// Used in:
-        /// â€¢ 'template-api-project-net7-csharp-2208' (new projects' version).
+        /// • 'template-api-project-net7-csharp-2208' (new projects' version).
         /// </summary>
         Cyvatra = 2,
     }

@@ -92,7 +92,7 @@ namespace Cyvatra.Libraries.CSharp.Server.Api.Responses.Models.Logic
             httpResponse.ContentType = "application/json";
             // The status is set before writing, because headers cannot change once the body has
             // started.
-            httpResponse.StatusCode = 422;
+            httpResponse.StatusCode = StatusCodes.Status422UnprocessableEntity;
             // Marking makes the middleware keep this body instead of replacing it with an empty
             // logic error.
             httpResponse.MarkAsCyvatra();

@@ -10,7 +10,7 @@ using Item = Cyvatra.Libraries.CSharp.Server.Tests.Support.Item;
 namespace Cyvatra.Libraries.CSharp.Server.Tests.Api;
 
 /// <summary>
-/// Job 3: responses built as exceptions, and job 6: the older ApiResponse protocol.
+/// Responses built as exceptions, and the older ApiResponse protocol.
 /// </summary>
 public class FactoryTests
 {

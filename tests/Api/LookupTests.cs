@@ -14,7 +14,7 @@ using Xunit;
 namespace Cyvatra.Libraries.CSharp.Server.Tests.Api;
 
 /// <summary>
-/// Job 4: the not-found checks, job 5: ApiHelper, and job 7: paging.
+/// The not-found checks, ApiHelper and paging.
 /// </summary>
 public class LookupTests
 {

@@ -11,7 +11,7 @@ using Xunit;
 namespace Cyvatra.Libraries.CSharp.Server.Tests.Api;
 
 /// <summary>
-/// Job 1: the response protocol middleware, and job 2: the results of BaseApiController.Responses.
+/// The response protocol middleware, and the results of BaseApiController.Responses.
 /// </summary>
 public class ProtocolTests
 {

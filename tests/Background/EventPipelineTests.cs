@@ -37,7 +37,7 @@ public class AsyncNoteHandler : IAsyncEventHandler
 }
 
 /// <summary>
-/// Job 18: the event pipeline in a generic host, and job 15: the task queue under it.
+/// The event pipeline in a generic host, and the task queue under it.
 /// </summary>
 public class EventPipelineTests
 {

@@ -58,7 +58,7 @@ public class GaugeHandler : ITaskPoolHandler<int>, ITaskPoolHandler<IEnumerable<
 }
 
 /// <summary>
-/// Job 16: Async.Pool.TaskPool, and job 17: the older Async.TaskPool.
+/// Async.Pool.TaskPool, and the older Async.TaskPool.
 /// </summary>
 public class PoolTests
 {

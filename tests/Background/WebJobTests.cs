@@ -24,7 +24,7 @@ public class GatedJob : IWebJob
 }
 
 /// <summary>
-/// Job 25: ConcurentJobExecutor.
+/// ConcurentJobExecutor.
 /// </summary>
 public class WebJobTests
 {

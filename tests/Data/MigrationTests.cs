@@ -22,7 +22,7 @@ public class CreateNotes : Migration
 }
 
 /// <summary>
-/// Job 13: migration checks.
+/// Migration checks.
 /// </summary>
 public class MigrationTests
 {

@@ -10,7 +10,7 @@ using Xunit;
 namespace Cyvatra.Libraries.CSharp.Server.Tests.Data;
 
 /// <summary>
-/// Job 11: repository factories, job 12: query tools, job 14: the entity base.
+/// Repository factories, query tools and the entity base.
 /// </summary>
 public class QueryToolsTests
 {

@@ -11,7 +11,7 @@ using Xunit;
 namespace Cyvatra.Libraries.CSharp.Server.Tests.Data;
 
 /// <summary>
-/// Job 10: CrudRepository over SQLite.
+/// CrudRepository over SQLite.
 /// </summary>
 public class RepositoryTests
 {

@@ -13,7 +13,7 @@ using Xunit;
 namespace Cyvatra.Libraries.CSharp.Server.Tests.Reporters;
 
 /// <summary>
-/// Job 19: console, log, Sentry and composite reporters, and job 20: Slack, registered through
+/// Console, log, Sentry and composite reporters, and Slack, registered through
 /// Microsoft DI and Autofac.
 /// </summary>
 public class ReporterTests

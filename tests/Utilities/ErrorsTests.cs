@@ -15,7 +15,7 @@ namespace Cyvatra.Libraries.CSharp.Server.Tests.Utilities;
 #pragma warning disable CS0618 // the older error types are tested on purpose
 
 /// <summary>
-/// Job 8: the Errors family, and job 9: the older error sets and accessors.
+/// The Errors family, and the older error sets and accessors.
 /// </summary>
 public class ErrorsTests
 {

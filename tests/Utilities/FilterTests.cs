@@ -5,7 +5,7 @@ using Xunit;
 namespace Cyvatra.Libraries.CSharp.Server.Tests.Utilities;
 
 /// <summary>
-/// Job 24: filters deserialized from JSON.
+/// Filters deserialized from JSON.
 /// </summary>
 public class FilterTests
 {

@@ -8,7 +8,7 @@ using Xunit;
 namespace Cyvatra.Libraries.CSharp.Server.Tests.Utilities;
 
 /// <summary>
-/// Job 23: stored queries.
+/// Stored queries.
 /// </summary>
 public class QueriesTests
 {

@@ -5,7 +5,7 @@ using Xunit;
 namespace Cyvatra.Libraries.CSharp.Server.Tests.Utilities;
 
 /// <summary>
-/// Job 21: CSV, and job 22: tokens.
+/// CSV and tokens.
 /// </summary>
 public class TextTests
 {
